@@ -1913,12 +1913,12 @@ namespace BelteRex
                 pConfigSet.strPath = (string)pCollection[i].GetAttributeValue("path");
 
                 string strVerb = (string)pCollection[i].GetAttributeValue("verb");
-                pConfigSet.strVerb = "@\"" + strVerb + "\"";
+                pConfigSet.strVerb = strVerb;
 
                 pConfigSet.iType = (int)pCollection[i].GetAttributeValue("resourceType");
 
                 string strScriptProcessor = (string)pCollection[i].GetAttributeValue("scriptProcessor");
-                pConfigSet.strScriptProcessor = "@\"" + strScriptProcessor + "\"";
+                pConfigSet.strScriptProcessor = strScriptProcessor;
 
                 pConfigSet.strModules = (string)pCollection[i].GetAttributeValue("modules");
 
