@@ -29,7 +29,7 @@ namespace BelteRex {
                 int nBegIndex = strData.IndexOf(strBeg);
                 if(nBegIndex == -1)
                     goto exit;
-                int nEndIndex = strData.IndexOf(strEnd);
+                int nEndIndex = strData.IndexOf(strEnd, nBegIndex + strBeg.Length);
                 if(nEndIndex == -1)
                     goto exit;
                 if(nEndIndex <= nBegIndex)

@@ -76,7 +76,7 @@ namespace BelteRex {
             string strRepeat = chSplit.ToString() + chSplit.ToString();
             strCheck = strCheck.Replace(strRepeat, chSplit.ToString());
             while(true) {
-                if(strCheck[strCheck.Length - 1] == chSplit)
+                if(strCheck.Length > 0 && strCheck[strCheck.Length - 1] == chSplit)
                     strCheck = strCheck.Substring(0, strCheck.Length - 1);
                 else
                     break;
@@ -185,12 +185,13 @@ namespace BelteRex {
                 return false;
 
             string[] ips = ip.Split('.');
-            if(ips.Length == 4 || ips.Length == 6) {
+            if(ips.Length == 4) {
                 try {
-                    if(int.Parse(ips[0]) < 256 &&
-                        int.Parse(ips[1]) < 256 &
-                        int.Parse(ips[2]) < 256 &
-                        int.Parse(ips[3]) < 256) {
+                    //a negative part is out of range as uint
+                    if((uint)int.Parse(ips[0]) < 256 &&
+                        (uint)int.Parse(ips[1]) < 256 &
+                        (uint)int.Parse(ips[2]) < 256 &
+                        (uint)int.Parse(ips[3]) < 256) {
                         return true;
                     } else {
                         return false;

@@ -160,6 +160,7 @@ namespace BelteRex
                         }
                     }
                 }
+                bReturn = true;
             }
             pServerManager.CommitChanges();
             return bReturn;

@@ -63,6 +63,13 @@ public class JobTests : IDisposable {
             + "<Denyread><DirName>data</DirName><Read>1</Read><Script>1</Script><Split></Denyread>", strAnswer);
     }
 
+    [Theory]
+    [InlineData("|8000|", "|", "|")]
+    [InlineData("</ID><ID>8000</ID>", "<ID>", "</ID>")]
+    public void TagsAreReadFromAfterTheStartMarker(string strData, string strBeg, string strEnd) {
+        Assert.Equal("8000", new CPublicClass().GetStringToString(strData, strBeg, strEnd));
+    }
+
     [Fact]
     public void CheckWithoutIDLeavesTheFileEmpty() {
         Assert.Equal("", Run(f => new Check().Start(f), "<ID></ID><Denyscript>upload</Denyscript>"));
@@ -128,8 +135,11 @@ public class JobTests : IDisposable {
 
     [Fact]
     public void RefuseReplacesTheIPsOfEachPath() {
+        bool bResult = false;
         Run(f => new CIPApprove().IPApprove_Refuse(f), IPRequest("192.0.2.10", "192.0.2.11"));
-        Run(f => new CIPApprove().IPApprove_Refuse(f), IPRequest("198.51.100.7"));
+        Run(f => bResult = new CIPApprove().IPApprove_Refuse(f), IPRequest("198.51.100.7"));
+
+        Assert.True(bResult);
 
         foreach(string strLocation in new[] { "shop/admin", "shop/manage" }) {
             XElement pSecurity = Section(strLocation, "system.webServer/security/ipSecurity");
