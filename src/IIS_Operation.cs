@@ -327,7 +327,7 @@ namespace BelteRex
             return strRet;
         }
         //获取SSL配置信息
-        private string GetSLLInfo(string strSiteName, out string strSSLDom)
+        private string GetSSLInfo(string strSiteName, out string strSSLDom)
         {
             strSSLDom = "";
             string strRet = "";
@@ -1190,7 +1190,7 @@ namespace BelteRex
                 pConfig.strPhpPath = GetPHP(pSites.Name);
                 //ssl证书                                       
                 //证书sha-1串和绑定域名
-                pConfig.strSSL = GetSLLInfo(pSites.Name, out pConfig.strSSLDom);
+                pConfig.strSSL = GetSSLInfo(pSites.Name, out pConfig.strSSLDom);
 
                 //IP限制
                 GetIPSec(pSites.Name, ref pConfig.arrIPLimit);
@@ -1782,7 +1782,7 @@ namespace BelteRex
             return bGetSuc;
         }
         //重置为继承绑定
-        public bool SettingScriptetByRead(string strPath)
+        public bool SettingScriptByRead(string strPath)
         {
             bool bGetSuc = false;
             try
@@ -1812,7 +1812,7 @@ namespace BelteRex
             return bGetSuc;
         }
         //设置绑定脚本读写
-        public bool SettingScriptetByReadWrite(string strPath, ref List<ScriptSetting> arr)
+        public bool SettingScriptByReadWrite(string strPath, ref List<ScriptSetting> arr)
         {
             bool bGetSuc = false;
             try

@@ -300,7 +300,7 @@ exit:
             return bRetValue;
         }
 
-        private bool CretetSite(BaseSiteInfo pSiteInfo, ref String strError) {
+        private bool CreateSite(BaseSiteInfo pSiteInfo, ref String strError) {
             bool bRetValue = false;
 
             if(false == this.pIIS_Operation.MyCreateSite(pSiteInfo, this.pStrategyConfig)) {
@@ -382,7 +382,7 @@ exit:
                         bRetValue1 = false;
                         break;
                     }
-                    if(false == this.pIIS_Operation.SettingScriptetByRead(strAllDir)) //禁脚本执行
+                    if(false == this.pIIS_Operation.SettingScriptByRead(strAllDir)) //禁脚本执行
                     {
                         strError = this.pIIS_Operation.GetError();
                         bRetValue1 = false;
@@ -447,7 +447,7 @@ exit:
                 if(strAllDir[strAllDir.Length - 1] == '/')
                     strAllDir = strAllDir.Remove(strAllDir.Length - 1);
                 this.pIIS_Operation.SetAccessPolicy(strAllDir, true, false, false);
-                this.pIIS_Operation.SettingScriptetByRead(strAllDir); //禁脚本执行
+                this.pIIS_Operation.SettingScriptByRead(strAllDir); //禁脚本执行
                 //直接覆盖
             }
 
@@ -462,7 +462,7 @@ exit:
                 this.pIIS_Operation.SetAccessPolicy(strAllDir, true, true, false);
                 List<ScriptSetting> m_pArr = new List<ScriptSetting>();
                 this.pIIS_Operation.GetScript(strSiteName, ref m_pArr);
-                this.pIIS_Operation.SettingScriptetByReadWrite(strAllDir, ref m_pArr);//设置脚本执行
+                this.pIIS_Operation.SettingScriptByReadWrite(strAllDir, ref m_pArr);//设置脚本执行
                 //直接覆盖
             }
 

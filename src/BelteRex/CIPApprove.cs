@@ -27,7 +27,7 @@ namespace BelteRex
         }
 
         //解析Ips自动审批配置文件
-        private bool PrarsingConfig(string strPath)
+        private bool ParsingConfig(string strPath)
         {
             bool bReturn = false;
             string strIpsConfig = "";//Ips自动审批的配置文件
@@ -131,7 +131,7 @@ namespace BelteRex
         public bool IPApprove_Refuse(string strPath)
         {
             bool bReturn = false;
-            if (!PrarsingConfig(strPath))
+            if (!ParsingConfig(strPath))
             { 
             }
             else
@@ -169,7 +169,7 @@ namespace BelteRex
         //Ip自动审批允许
         public void IPApprove_Allow(string strPath)
         {
-            if (!PrarsingConfig(strPath))
+            if (!ParsingConfig(strPath))
             { 
             }
             else

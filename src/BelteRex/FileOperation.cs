@@ -149,7 +149,7 @@ namespace BelteRex {
             }
         }
 
-        public long GetFileLengh(string strFilePath) {
+        public long GetFileLength(string strFilePath) {
             Int64 iRetValue = -1;
             try {
                 System.IO.FileInfo fi = new System.IO.FileInfo(strFilePath);
