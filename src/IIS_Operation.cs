@@ -649,9 +649,9 @@ namespace BelteRex
             try
             {
                 Site pSites = pServerManager.Sites[strName];
-                foreach (Binding pBingd in pSites.Bindings)
+                foreach (Binding pBinding in pSites.Bindings)
                 {
-                    if (pBingd.Protocol.ToString() == "ftp" || pBingd.Protocol.ToString() == "Ftp" || pBingd.Protocol.ToString() == "FTP")
+                    if (pBinding.Protocol.ToString() == "ftp" || pBinding.Protocol.ToString() == "Ftp" || pBinding.Protocol.ToString() == "FTP")
                     {
                         bRet = true;
                         break;
@@ -764,12 +764,12 @@ namespace BelteRex
                     strInfo += "</path>";
 
 
-                    string strTure = "0";
+                    string strEnabled = "0";
                     string strUserName = "";
-                    GetAnonymitysUser(pSites.Name,ref strTure,ref strUserName);
+                    GetAnonymitysUser(pSites.Name,ref strEnabled,ref strUserName);
 
                     strInfo += "<bool>";
-                    strInfo += (strTure == "True" ? "1" : "0");
+                    strInfo += (strEnabled == "True" ? "1" : "0");
                     strInfo += "</bool>";
 
                     strInfo += "<user>";
@@ -804,12 +804,12 @@ namespace BelteRex
                     strData += pSites.Id.ToString();
                     strData += "</id>";
 
-                    string strTure = "0";
+                    string strEnabled = "0";
                     string strUserName = "";
-                    GetAnonymitysUser(pSites.Name, ref strTure, ref strUserName);
+                    GetAnonymitysUser(pSites.Name, ref strEnabled, ref strUserName);
 
                     strData += "<bool>";
-                    strData += (strTure == "True" ? "1" : "0");
+                    strData += (strEnabled == "True" ? "1" : "0");
                     strData += "</bool>";
 
                     strData += "<user>";

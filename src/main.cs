@@ -27,8 +27,8 @@ namespace BelteRex {
             if(false == this.Parsing(strPath))
                 goto exit;
             String strSitePath = "";
-            String strSiteSynPath = "";
-            if(false == this.pIIS_Operation.GetOneSiteInfo(strID, ref strSitePath, ref strSiteSynPath))
+            String strSiteName = "";
+            if(false == this.pIIS_Operation.GetOneSiteInfo(strID, ref strSitePath, ref strSiteName))
                 goto exit;
             if(false == this.pIIS_Operation.GetSiteInfoByCheck(strID, ref strDataInfo))
                 goto exit;
@@ -44,22 +44,22 @@ namespace BelteRex {
                 strDataInfo += strValue;
                 strDataInfo += "</DirName>";
 
-                bool strRead = false;
-                bool strWrite = false;
-                bool strScript = false;
+                bool bRead = false;
+                bool bWrite = false;
+                bool bScript = false;
                 if(2 == this.pFileOperation.CheckObjectType(strDenyDir)) {
-                    String strIisPath = strSiteSynPath + '/' + strValue;
+                    String strIisPath = strSiteName + '/' + strValue;
                     strIisPath = strIisPath.Replace("\\", "/");
                     strIisPath = strIisPath.Replace("//", "/");
-                    strRead = true;
-                    strScript = true;
-                    this.pIIS_Operation.GetAccessPolicy(strIisPath, ref strRead, ref strScript, ref strWrite);
+                    bRead = true;
+                    bScript = true;
+                    this.pIIS_Operation.GetAccessPolicy(strIisPath, ref bRead, ref bScript, ref bWrite);
                 }
                 strDataInfo += "<Read>";
-                strDataInfo += (true == strRead) ? "1" : "0";
+                strDataInfo += (true == bRead) ? "1" : "0";
                 strDataInfo += "</Read>";
                 strDataInfo += "<Script>";
-                strDataInfo += (true == strScript) ? "1" : "0";
+                strDataInfo += (true == bScript) ? "1" : "0";
                 strDataInfo += "</Script>";
                 strDataInfo += "<Split>";
             }
@@ -75,22 +75,22 @@ namespace BelteRex {
                 strDataInfo += strValue;
                 strDataInfo += "</DirName>";
 
-                bool strRead = false;
-                bool strWrite = false;
-                bool strScript = false;
+                bool bRead = false;
+                bool bWrite = false;
+                bool bScript = false;
                 if(2 == this.pFileOperation.CheckObjectType(strDenyDir)) {
-                    String strIisPath = strSiteSynPath + '/' + strValue;
+                    String strIisPath = strSiteName + '/' + strValue;
                     strIisPath = strIisPath.Replace("\\", "/");
                     strIisPath = strIisPath.Replace("//", "/");
-                    strRead = true;
-                    strScript = true;
-                    this.pIIS_Operation.GetAccessPolicy(strIisPath, ref strRead, ref strScript, ref strWrite);
+                    bRead = true;
+                    bScript = true;
+                    this.pIIS_Operation.GetAccessPolicy(strIisPath, ref bRead, ref bScript, ref bWrite);
                 }
                 strDataInfo += "<Read>";
-                strDataInfo += (true == strRead) ? "1" : "0";
+                strDataInfo += (true == bRead) ? "1" : "0";
                 strDataInfo += "</Read>";
                 strDataInfo += "<Script>";
-                strDataInfo += (true == strScript) ? "1" : "0";
+                strDataInfo += (true == bScript) ? "1" : "0";
                 strDataInfo += "</Script>";
                 strDataInfo += "<Split>";
             }
@@ -233,8 +233,8 @@ exit:
         private bool AddStrategy(ref String strError) {
             Boolean bRetValue = false;
             String strSitePath = "";
-            String strSiteSynPath = "";
-            if(false == this.pIIS_Operation.GetOneSiteInfo(this.pStrategyConfig.strSiteID, ref strSitePath, ref strSiteSynPath)) {
+            String strSiteName = "";
+            if(false == this.pIIS_Operation.GetOneSiteInfo(this.pStrategyConfig.strSiteID, ref strSitePath, ref strSiteName)) {
                 strError = "原始站点不存在！";
                 goto exit;
             }
@@ -250,26 +250,26 @@ exit:
                 goto exit;
             }
 
-            this.pIIS_Operation.ClearLocation(strSiteSynPath, this.pStrategyConfig.strWebUser, this.pStrategyConfig.strWebPass);
+            this.pIIS_Operation.ClearLocation(strSiteName, this.pStrategyConfig.strWebUser, this.pStrategyConfig.strWebPass);
             this.pIIS_Operation.CommitChanges();
-            this.pIIS_Operation.SetAnonymitysUser(strSiteSynPath, this.pStrategyConfig.strWebUser, this.pStrategyConfig.strWebPass, true);
+            this.pIIS_Operation.SetAnonymitysUser(strSiteName, this.pStrategyConfig.strWebUser, this.pStrategyConfig.strWebPass, true);
 
             String[] strChildPath = this.pPublicClass.GetStringSplit(this.pStrategyConfig.strPath, "|");
             foreach(String strValue in strChildPath) {
                 String strLocationPath = "";
                 if(strValue == "/")
                 {
-                    strLocationPath = strSiteSynPath;
+                    strLocationPath = strSiteName;
                     this.pIIS_Operation.SetAnonymitysUser_Location(strLocationPath, this.pStrategyConfig.strAdminUser, this.pStrategyConfig.strAdminPass);
                 }
                 else
                 {
-                    strLocationPath = strSiteSynPath + strValue;
+                    strLocationPath = strSiteName + strValue;
                 }
                 this.pIIS_Operation.SetAnonymitysUser(strLocationPath, this.pStrategyConfig.strAdminUser, this.pStrategyConfig.strAdminPass, true);
             }
 
-            bRetValue = this.SettingTemplate(strSiteSynPath, strSitePath, ref strError);
+            bRetValue = this.SettingTemplate(strSiteName, strSitePath, ref strError);
             if(bRetValue == true)
             {
                 this.pServerManager.CommitChanges();
@@ -282,16 +282,16 @@ exit:
         private bool DelStrategy(ref String strError) {
             Boolean bRetValue = false;
             String strSitePath = "";
-            String strSiteSynPath = "";
-            if(false == this.pIIS_Operation.GetOneSiteInfo(this.pStrategyConfig.strSiteID, ref strSitePath, ref strSiteSynPath)) {
+            String strSiteName = "";
+            if(false == this.pIIS_Operation.GetOneSiteInfo(this.pStrategyConfig.strSiteID, ref strSitePath, ref strSiteName)) {
                 strError = "原始站点不存在！";
                 goto exit;
             }
 
 
-            this.pIIS_Operation.ClearLocation(strSiteSynPath, "iusr", "");
+            this.pIIS_Operation.ClearLocation(strSiteName, "iusr", "");
             this.pIIS_Operation.CommitChanges();
-            this.pIIS_Operation.SetAnonymitysUser(strSiteSynPath, "iusr", "", true);
+            this.pIIS_Operation.SetAnonymitysUser(strSiteName, "iusr", "", true);
             this.pIIS_Operation.CommitChanges();
 
             bRetValue = true;
@@ -428,8 +428,8 @@ exit:
 
             //恢复读取IP（用IP来判断可不可以解禁，所以IP不能被覆盖）
             String[] strAllIpRead = this.pPublicClass.GetStringSplit(this.pStrategyTemplate.strWeb_allowip, "{#}");
-            foreach(String strIipDir in strAllIpRead) {
-                String strAllDir = strSiteName + "/" + strIipDir;
+            foreach(String strDir in strAllIpRead) {
+                String strAllDir = strSiteName + "/" + strDir;
                 strAllDir = strAllDir.Replace("\\", "/");
                 strAllDir = strAllDir.Replace("//", "/");
                 if(strAllDir[strAllDir.Length - 1] == '/')
@@ -440,8 +440,8 @@ exit:
 
             //恢复允许读取
             String[] strAllRead = this.pPublicClass.GetStringSplit(this.pStrategyTemplate.strWeb_allowread, "{#}");
-            foreach(String strIipDir in strAllRead) {
-                String strAllDir = strSiteName + "/" + strIipDir;
+            foreach(String strDir in strAllRead) {
+                String strAllDir = strSiteName + "/" + strDir;
                 strAllDir = strAllDir.Replace("\\", "/");
                 strAllDir = strAllDir.Replace("//", "/");
                 if(strAllDir[strAllDir.Length - 1] == '/')
@@ -453,16 +453,16 @@ exit:
 
             //恢复执行脚本的文件
             String[] strAllScript = this.pPublicClass.GetStringSplit(this.pStrategyTemplate.strWeb_allowscript, "{#}");
-            foreach(String strIipDir in strAllScript) {
-                String strAllDir = strSiteName + "/" + strIipDir;
+            foreach(String strDir in strAllScript) {
+                String strAllDir = strSiteName + "/" + strDir;
                 strAllDir = strAllDir.Replace("\\", "/");
                 strAllDir = strAllDir.Replace("//", "/");
                 if(strAllDir[strAllDir.Length - 1] == '/')
                     strAllDir = strAllDir.Remove(strAllDir.Length - 1);
                 this.pIIS_Operation.SetAccessPolicy(strAllDir, true, true, false);
-                List<ScriptSetting> m_pArr = new List<ScriptSetting>();
-                this.pIIS_Operation.GetScript(strSiteName, ref m_pArr);
-                this.pIIS_Operation.SettingScriptByReadWrite(strAllDir, ref m_pArr);//设置脚本执行
+                List<ScriptSetting> arrScriptSetting = new List<ScriptSetting>();
+                this.pIIS_Operation.GetScript(strSiteName, ref arrScriptSetting);
+                this.pIIS_Operation.SettingScriptByReadWrite(strAllDir, ref arrScriptSetting);//设置脚本执行
                 //直接覆盖
             }
 

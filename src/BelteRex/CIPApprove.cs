@@ -52,10 +52,10 @@ namespace BelteRex
                     else
                     {
                         //解析IP配置数量信息
-                        string IPConfig = pPublicClass.GetStringToString(strIpsConfig, "<IPConfig>", "</IPConfig>");
-                        if (IPConfig.Length != 0)
+                        string strIPConfig = pPublicClass.GetStringToString(strIpsConfig, "<IPConfig>", "</IPConfig>");
+                        if (strIPConfig.Length != 0)
                         {
-                            InitIPApprove(IPConfig); 
+                            InitIPApprove(strIPConfig); 
                         }
                         bReturn = true;
                     }
@@ -137,9 +137,9 @@ namespace BelteRex
             else
             {
                 //遍历数据分配站点
-                foreach (KeyValuePair<string, StrategyConfig> var in mapStrategyConfig)
+                foreach (KeyValuePair<string, StrategyConfig> pPair in mapStrategyConfig)
                 {
-                    StrategyConfig pStrategyConfig = var.Value;
+                    StrategyConfig pStrategyConfig = pPair.Value;
                     if (pStrategyConfig.strRunSucc != "1")
                         continue;
                     string strName = "";//站点名称
@@ -175,9 +175,9 @@ namespace BelteRex
             else
             {
                 //遍历数据分配站点
-                foreach (KeyValuePair<string, StrategyConfig> var in mapStrategyConfig)
+                foreach (KeyValuePair<string, StrategyConfig> pPair in mapStrategyConfig)
                 {
-                    StrategyConfig pStrategyConfig = var.Value;
+                    StrategyConfig pStrategyConfig = pPair.Value;
                     if (pStrategyConfig.strRunSucc == "0")
                         continue;
                     string strName = "";//站点名称
@@ -187,16 +187,16 @@ namespace BelteRex
                     //允许所有客户端访问
                     foreach (var strValue in arrPath)
                     {
-                        string strSiteID = "";
+                        string strLocationPath = "";
                         if (strValue == "/")
                         {
-                            strSiteID = strName;
+                            strLocationPath = strName;
                         }
                         else
                         {
-                            strSiteID = strName + strValue;
+                            strLocationPath = strName + strValue;
                         }
-                        pIIS_Operation.SetIPLimitClient(strSiteID, true); 
+                        pIIS_Operation.SetIPLimitClient(strLocationPath, true); 
                     }
                 }
             }
@@ -209,19 +209,19 @@ namespace BelteRex
         {
             for (int i = 0; i < arrPath.Length; i++)
             {
-                string strID = "";
+                string strLocationPath = "";
                 if (arrPath[i] == "/")
                 {
-                    strID = strName;
+                    strLocationPath = strName;
                 }
                 else
                 {
-                    strID = strName + arrPath[i];
+                    strLocationPath = strName + arrPath[i];
                 }
-                pIIS_Operation.SetIPLimitClient(strID, false);
-                foreach (var var in mapIPApproveConfig)
+                pIIS_Operation.SetIPLimitClient(strLocationPath, false);
+                foreach (var pPair in mapIPApproveConfig)
                 {
-                    pIIS_Operation.AddIPLimit(strID, var.Key, "true");
+                    pIIS_Operation.AddIPLimit(strLocationPath, pPair.Key, "true");
                 }
             }
         }
@@ -231,20 +231,20 @@ namespace BelteRex
         {
             for (int i = 0; i < arrPath.Length; i++)
             {
-                string strID = "";
+                string strLocationPath = "";
                 if (arrPath[i] == "/")
                 {
-                    strID = strName;
+                    strLocationPath = strName;
                 }
                 else
                 {
-                    strID = strName + arrPath[i];
+                    strLocationPath = strName + arrPath[i];
                 }
-                pIIS_Operation.SetIPLimitClient(strID, true);
-                List<IPLimitInfo> arrInfo = pIIS_Operation.GetIPLimit(strID);
+                pIIS_Operation.SetIPLimitClient(strLocationPath, true);
+                List<IPLimitInfo> arrInfo = pIIS_Operation.GetIPLimit(strLocationPath);
                 for (int j = 0; j < arrInfo.Count; j++)
                 {
-                    pIIS_Operation.DelIPLimit(strID, arrInfo[j].strIP);
+                    pIIS_Operation.DelIPLimit(strLocationPath, arrInfo[j].strIP);
                 }
             }
         }

@@ -141,8 +141,8 @@ namespace BelteRex {
                 //取得指定文件夹下的文件名称数组
                 string[] fn = Directory.GetFiles(path,filter);
                 if(fn.Length > 0) {  //如果取得的文件名称数组长度>0,也就是说目标文件夹不为空
-                    foreach(string mulu in fn) { //使用枚举器读取数组中的文件名称
-                        File.Delete(mulu);    //删除文件
+                    foreach(string strFile in fn) { //使用枚举器读取数组中的文件名称
+                        File.Delete(strFile);    //删除文件
                     }
                 }
             } catch(Exception e) {
