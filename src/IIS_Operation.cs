@@ -123,9 +123,7 @@ namespace BelteRex
             if (strRet.Length > 0)
             {
                 //更改\\有问题，更改成//
-                string strSubChar = "\\";
-                char[] cSub = strSubChar.ToCharArray();
-                string[] strInfos = strRet.Split(cSub[0]);
+                string[] strInfos = strRet.Split('\\');
                 int iItemAll = strInfos.Length;
                 strRet = "";
                 for (int i = 0; i < iItemAll; i++)
@@ -303,9 +301,7 @@ namespace BelteRex
             if (strRet.Length > 0)
             {
                 //更改\\有问题，更改成//
-                string strSubChar = "\\";
-                char[] cSub = strSubChar.ToCharArray();
-                string[] strInfos = strRet.Split(cSub[0]);
+                string[] strInfos = strRet.Split('\\');
                 int iItemAll = strInfos.Length;
                 strRet = "";
                 for (int i = 0; i < iItemAll; i++)
@@ -360,9 +356,7 @@ namespace BelteRex
                             }
 
                             //获取SSL绑定域名
-                            string strSplit = ":";
-                            char[] cSplit = strSplit.ToCharArray();
-                            String[] strTemp = bind.BindingInformation.Split(cSplit[0]);
+                            String[] strTemp = bind.BindingInformation.Split(':');
 
                             if (strTemp.Length == 3)
                             {
@@ -651,7 +645,7 @@ namespace BelteRex
                 Site pSites = pServerManager.Sites[strName];
                 foreach (Binding pBinding in pSites.Bindings)
                 {
-                    if (pBinding.Protocol.ToString() == "ftp" || pBinding.Protocol.ToString() == "Ftp" || pBinding.Protocol.ToString() == "FTP")
+                    if (pBinding.Protocol == "ftp" || pBinding.Protocol == "Ftp" || pBinding.Protocol == "FTP")
                     {
                         bRet = true;
                         break;
@@ -832,7 +826,6 @@ namespace BelteRex
                 Site pSites = pServerManager.Sites[i];
                 if (pSites != null)
                 {
-                    string strName = pSites.Name;
                     strPath += pSites.Applications[0].VirtualDirectories[0].GetAttributeValue("physicalPath");
                     strPath += "*";
                 }
@@ -917,7 +910,7 @@ namespace BelteRex
                         Application pApp = pSites.Applications[0];
                         VirtualDirectory pVD = pApp.VirtualDirectories[0];
                         strPath = pVD.PhysicalPath;
-                        bGetSuc = strPath.Length > 0 ? true : false;
+                        bGetSuc = strPath.Length > 0;
                         break;
                     }
                 }
@@ -943,7 +936,7 @@ namespace BelteRex
                         Application pApp = pSites.Applications[0];
                         VirtualDirectory pVD = pApp.VirtualDirectories[0];
                         strPath = pVD.PhysicalPath;
-                        bGetSuc = strPath.Length > 0 ? true : false;
+                        bGetSuc = strPath.Length > 0;
                         break;
                     }
                 }
@@ -1048,7 +1041,6 @@ namespace BelteRex
 
                 for (int i = 0; i < iCount; i++)
                 {
-                    IPLimitInfo pConfig = new IPLimitInfo();
                     ConfigurationElement pItem = pCollection[i];
                     string strTemp = pItem["ipAddress"].ToString();
                     if (strIP == strTemp)
@@ -1075,7 +1067,7 @@ namespace BelteRex
                 Microsoft.Web.Administration.Configuration pAppHostConfig = pServerManager.GetApplicationHostConfiguration();
                 ConfigurationSection pConfigSection = pAppHostConfig.GetSection("system.webServer/security/ipSecurity", strPath);
                 ConfigurationAttribute pAttrib = pConfigSection.GetAttribute("allowUnlisted");
-                isTrue = (pAttrib.Value.ToString() == "True" ? true : false);
+                isTrue = pAttrib.Value.ToString() == "True";
             }
             catch (Exception)
             {
@@ -1840,9 +1832,8 @@ namespace BelteRex
                 }
                 bGetSuc = true;
             }
-            catch (Exception pExcption)
+            catch (Exception)
             {
-                string strErr = pExcption.Message;
             }
             return bGetSuc;
         }
@@ -1912,13 +1903,11 @@ namespace BelteRex
 
                 pConfigSet.strPath = (string)pCollection[i].GetAttributeValue("path");
 
-                string strVerb = (string)pCollection[i].GetAttributeValue("verb");
-                pConfigSet.strVerb = strVerb;
+                pConfigSet.strVerb = (string)pCollection[i].GetAttributeValue("verb");
 
                 pConfigSet.iType = (int)pCollection[i].GetAttributeValue("resourceType");
 
-                string strScriptProcessor = (string)pCollection[i].GetAttributeValue("scriptProcessor");
-                pConfigSet.strScriptProcessor = strScriptProcessor;
+                pConfigSet.strScriptProcessor = (string)pCollection[i].GetAttributeValue("scriptProcessor");
 
                 pConfigSet.strModules = (string)pCollection[i].GetAttributeValue("modules");
 
@@ -1962,7 +1951,7 @@ namespace BelteRex
             catch (Exception pExcption)
             {
                 bGetSuc = false;
-                strError = pExcption.Message.ToString();
+                strError = pExcption.Message;
             }
 
             return bGetSuc;
@@ -1990,9 +1979,8 @@ namespace BelteRex
                 ConfigurationSection pConfigSection = pAppHostConfig.GetSection("system.webServer/security/authentication/anonymousAuthentication", strPath);
                 pConfigSection.RevertToParent();
             }
-            catch (Exception pExcption)
+            catch (Exception)
             {
-                string strErr = pExcption.Message;
             }
         }
         //获取脚本访问权限

@@ -164,8 +164,7 @@ exit:
             strData += strError;
             strData += "</Error>";
 
-            FileOperation pFileOperation = new FileOperation();
-            pFileOperation.WriteFileData(strConfigPath, strData);
+            this.pFileOperation.WriteFileData(strConfigPath, strData);
         }
 
         private bool ParsingConfig(String strConfigPath, ref String strError) {
@@ -362,7 +361,6 @@ exit:
 
             //禁止执行脚本
             bool bRetValue1 = true;
-            FileOperation pFileOperation = new FileOperation();
             String[] strDenyscript = this.pPublicClass.GetStringSplit(this.pStrategyTemplate.strWeb_Denyscript, "{#}");
             for(int i = 0; i < strDenyscript.Length; i++) {
                 String strIisDir = "\\" + strDenyscript[i] + "\\";
@@ -370,7 +368,7 @@ exit:
                 strIisDir = strIisDir.Replace("\\\\", "\\");
 
                 String strFileDir = strSynPath + strIisDir;
-                if(2 == pFileOperation.CheckObjectType(strFileDir)) {//strIisDir是目录，则进行处理
+                if(2 == this.pFileOperation.CheckObjectType(strFileDir)) {//strIisDir是目录，则进行处理
                     String strAllDir = strSiteName + "/" + strDenyscript[i];
                     strAllDir = strAllDir.Replace("\\", "/");
                     strAllDir = strAllDir.Replace("//", "/");
@@ -402,7 +400,7 @@ exit:
                 strIisDir = strIisDir.Replace("\\\\", "\\");
 
                 String strFileDir = strSynPath + strIisDir;
-                if(2 == pFileOperation.CheckObjectType(strFileDir)) {//strIisDir是目录，则进行处理
+                if(2 == this.pFileOperation.CheckObjectType(strFileDir)) {//strIisDir是目录，则进行处理
                     String strAllDir = strSiteName + "/" + strDenyread[i];
                     strAllDir = strAllDir.Replace("\\", "/");
                     strAllDir = strAllDir.Replace("//", "/");

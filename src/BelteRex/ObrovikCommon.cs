@@ -22,7 +22,7 @@ namespace BelteRex {
             if(strUrl.Length == 0)
                 return;
 
-            Process proc = Process.Start(strUrl);
+            Process.Start(strUrl);
         }
 
         //参数bExt：是否包含特殊字符
