@@ -541,8 +541,10 @@ namespace BelteRex
             bool bRet = true;
             try
             {
-                DirectoryEntry pEntry = new DirectoryEntry("IIS://" + strHostName + "/W3SVC/INFO");
-                strVersion = pEntry.Properties["MajorIISVersionNumber"].Value.ToString();
+                using (DirectoryEntry pEntry = new DirectoryEntry("IIS://" + strHostName + "/W3SVC/INFO"))
+                {
+                    strVersion = pEntry.Properties["MajorIISVersionNumber"].Value.ToString();
+                }
             }
             catch (Exception pExcption)
             {
@@ -1006,8 +1008,9 @@ namespace BelteRex
             return arrInfos;
         }
         //IP限制添加
-        public void AddIPLimit(string strPath, string strIP, string strAllowed)
+        public bool AddIPLimit(string strPath, string strIP, string strAllowed)
         {
+            bool bGetSuc = true;
             try
             {
                 strPath = strPath.Replace("\\", "/");
@@ -1022,14 +1025,18 @@ namespace BelteRex
                 pEle["allowed"] = strAllowed;
                 pCollection.Add(pEle);
             }
-            catch (Exception)
+            catch (Exception pExcption)
             {
-                
+                bGetSuc = false;
+                strError = pExcption.Message;
             }
+
+            return bGetSuc;
         }
         //删除IP限制
-        public void DelIPLimit(string strPath, string strIP)
+        public bool DelIPLimit(string strPath, string strIP)
         {
+            bool bGetSuc = true;
             try
             {
                 strPath = strPath.Replace("\\", "/");
@@ -1051,10 +1058,13 @@ namespace BelteRex
                 }
 
             }
-            catch (Exception)
+            catch (Exception pExcption)
             {
-                
+                bGetSuc = false;
+                strError = pExcption.Message;
             }
+
+            return bGetSuc;
         }
         //IP限制，拒绝其他所有
         public bool IsIPLimitClient(string strPath)
@@ -1077,8 +1087,9 @@ namespace BelteRex
             return isTrue;
         }
         //IP限制，拒绝其他所有，开启关闭
-        public void SetIPLimitClient(string strPath, bool bTrue)
+        public bool SetIPLimitClient(string strPath, bool bTrue)
         {
+            bool bGetSuc = true;
             try
             {
                 strPath = strPath.Replace("\\", "/");
@@ -1087,14 +1098,18 @@ namespace BelteRex
                 ConfigurationSection pConfigSection = pAppHostConfig.GetSection("system.webServer/security/ipSecurity", strPath);
                 pConfigSection.SetAttributeValue("allowUnlisted", bTrue);
             }
-            catch (Exception)
+            catch (Exception pExcption)
             {
-
+                bGetSuc = false;
+                strError = pExcption.Message;
             }
+
+            return bGetSuc;
         }
         //IP限制，拒绝其他所有还原
-        public void IPLimit_RevertToParent(string strPath)
+        public bool IPLimit_RevertToParent(string strPath)
         {
+            bool bGetSuc = true;
             try
             {
                 strPath = strPath.Replace("\\", "/");
@@ -1104,10 +1119,13 @@ namespace BelteRex
                 pConfigSection.RevertToParent();
 
             }
-            catch (Exception)
+            catch (Exception pExcption)
             {
-
+                bGetSuc = false;
+                strError = pExcption.Message;
             }
+
+            return bGetSuc;
         }
         //通过ID知道name
         public bool IsSiteByID(string strSiteId)
@@ -1429,7 +1447,7 @@ namespace BelteRex
                 catch (Exception pExcption)
                 {
                     strError = "设置默认首页异常：" + pExcption.Message;
-                    break;
+                    return bGetSuc;
                 }
             }
 
@@ -1743,7 +1761,7 @@ namespace BelteRex
                         for (int j = 0; j < arrScript.Length; j++)
                         {
                             string strItemTemp = "*." + arrScript[j];
-                            strItemTemp.ToLower();
+                            strItemTemp = strItemTemp.ToLower();
                             if (strPath == strItemTemp)
                             {
                                 bIsDel = true;
@@ -1957,31 +1975,40 @@ namespace BelteRex
             return bGetSuc;
         }
         //脚本访问权限还原
-        public void AccessPolicy_RevertToParent(string strPath)
+        public bool AccessPolicy_RevertToParent(string strPath)
         {
+            bool bGetSuc = true;
             try
             {
                 Microsoft.Web.Administration.Configuration pAppHostConfig = pServerManager.GetApplicationHostConfiguration();
                 ConfigurationSection pConfigSection = pAppHostConfig.GetSection("system.webServer/handlers", strPath);
                 pConfigSection.RevertToParent();
             }
-            catch (Exception)
+            catch (Exception pExcption)
             {
-
+                bGetSuc = false;
+                strError = pExcption.Message;
             }
+
+            return bGetSuc;
         }
         //权限还原
-        public void Authentication_RevertToParent(string strPath)
+        public bool Authentication_RevertToParent(string strPath)
         {
+            bool bGetSuc = true;
             try
             {
                 Microsoft.Web.Administration.Configuration pAppHostConfig = pServerManager.GetApplicationHostConfiguration();
                 ConfigurationSection pConfigSection = pAppHostConfig.GetSection("system.webServer/security/authentication/anonymousAuthentication", strPath);
                 pConfigSection.RevertToParent();
             }
-            catch (Exception)
+            catch (Exception pExcption)
             {
+                bGetSuc = false;
+                strError = pExcption.Message;
             }
+
+            return bGetSuc;
         }
         //获取脚本访问权限
         public bool GetAccessPolicy(string strPath, ref bool bRead, ref bool bScript, ref bool bExecute)
@@ -2034,8 +2061,9 @@ namespace BelteRex
             return bGetSuc;
         }
         //清空子站点设置
-        public void ClearLocation(string strSiteName, String strUser, String strPass)
+        public bool ClearLocation(string strSiteName, String strUser, String strPass)
         {
+            bool bGetSuc = true;
             string strSiteFind = strSiteName.ToLower() + "/";
 
             Microsoft.Web.Administration.Configuration pAppHostConfig = pServerManager.GetApplicationHostConfiguration();
@@ -2049,12 +2077,13 @@ namespace BelteRex
                 }
 
                 //还原
-                Authentication_RevertToParent(strPath);
+                bGetSuc &= Authentication_RevertToParent(strPath);
 
-                if(strPath != strSiteName)AccessPolicy_RevertToParent(strPath);
+                if(strPath != strSiteName)bGetSuc &= AccessPolicy_RevertToParent(strPath);
 
-                IPLimit_RevertToParent(strPath);
+                bGetSuc &= IPLimit_RevertToParent(strPath);
             }
+            return bGetSuc;
         }
         //设置子站点匿名子账号
         public void SetAnonymitysUser_Location(string strSiteName, String strUser, String strPass)

@@ -249,7 +249,10 @@ exit:
                 goto exit;
             }
 
-            this.pIIS_Operation.ClearLocation(strSiteName, this.pStrategyConfig.strWebUser, this.pStrategyConfig.strWebPass);
+            if(false == this.pIIS_Operation.ClearLocation(strSiteName, this.pStrategyConfig.strWebUser, this.pStrategyConfig.strWebPass)) {
+                strError = this.pIIS_Operation.GetError();
+                goto exit;
+            }
             this.pIIS_Operation.CommitChanges();
             this.pIIS_Operation.SetAnonymitysUser(strSiteName, this.pStrategyConfig.strWebUser, this.pStrategyConfig.strWebPass, true);
 
@@ -288,7 +291,10 @@ exit:
             }
 
 
-            this.pIIS_Operation.ClearLocation(strSiteName, "iusr", "");
+            if(false == this.pIIS_Operation.ClearLocation(strSiteName, "iusr", "")) {
+                strError = this.pIIS_Operation.GetError();
+                goto exit;
+            }
             this.pIIS_Operation.CommitChanges();
             this.pIIS_Operation.SetAnonymitysUser(strSiteName, "iusr", "", true);
             this.pIIS_Operation.CommitChanges();

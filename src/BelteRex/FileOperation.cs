@@ -126,7 +126,10 @@ namespace BelteRex {
             Boolean bRetValue = true;
             try {
                 System.IO.FileInfo fi = new System.IO.FileInfo(strFrom);
-                fi.MoveTo(strTo);
+                if(bCover && File.Exists(strTo))
+                    File.Replace(strFrom, strTo, null);
+                else
+                    fi.MoveTo(strTo);
             } catch {
                 bRetValue = false;
                 goto exit;
@@ -136,17 +139,21 @@ namespace BelteRex {
             return bRetValue;
         }
 
-        public void ClearOneDirectory(string path, string filter="*") {
+        public bool ClearOneDirectory(string path, string filter="*") {
+            bool bRetValue = true;
             try {
                 //取得指定文件夹下的文件名称数组
                 string[] fn = Directory.GetFiles(path,filter);
                 if(fn.Length > 0) {  //如果取得的文件名称数组长度>0,也就是说目标文件夹不为空
                     foreach(string strFile in fn) { //使用枚举器读取数组中的文件名称
-                        File.Delete(strFile);    //删除文件
+                        if(false == DeleteFile(strFile))    //删除文件
+                            bRetValue = false;
                     }
                 }
             } catch(Exception e) {
+                bRetValue = false;
             }
+            return bRetValue;
         }
 
         public long GetFileLength(string strFilePath) {
@@ -174,10 +181,11 @@ namespace BelteRex {
         public bool CreateFile(string strFilePath, string strContent = "") {
             bool bRetValue = true;
             try {
-                StreamWriter sw2 = File.CreateText(strFilePath);
-                sw2.Write(strContent);
-                sw2.Flush();
-                sw2.Close();
+                using(StreamWriter sw2 = File.CreateText(strFilePath)) {
+                    sw2.Write(strContent);
+                    sw2.Flush();
+                    sw2.Close();
+                }
             } catch {
                 bRetValue = false;
             }

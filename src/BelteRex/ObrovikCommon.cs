@@ -278,7 +278,7 @@ namespace BelteRex {
         }
 
         public static bool IsIIS6() {
-            if(GetWindowsVersion() > 60)
+            if(GetWindowsVersion() >= 60)
                 return false;
             return true;
         }

@@ -97,6 +97,17 @@ public class JobTests : IDisposable {
     }
 
     [Fact]
+    public void DeployKeepsTheHandlerOfAScriptWrittenInCapitals() {
+        XDocument pConfig = XDocument.Load("applicationHost.config");
+        pConfig.Root.Element("system.webServer").Element("handlers").AddFirst(new XElement("add", new XAttribute("name", "Perl-CGI"), new XAttribute("path", "*.pl"), new XAttribute("modules", "CgiModule")));
+        pConfig.Save("applicationHost.config");
+
+        Assert.Equal("<Results>1</Results><Error></Error>", Run(f => new DeploySitePolicies().Start(f), DeployRequest().Replace("php,asp", "php,asp,PL")));
+
+        Assert.Equal(new[] { "Perl-CGI", "ASPClassic", "PHP_via_FastCGI", "StaticFile" }, Items(Section("shop", "system.webServer/handlers"), "name"));
+    }
+
+    [Fact]
     public void RemovingPoliciesRevertsTheSiteLocations() {
         Run(f => new DeploySitePolicies().Start(f), DeployRequest());
 
